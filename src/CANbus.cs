@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace ValroRio
 {
-    class CANbus
+    public class CANbus
     {
         public enum can_baud_t
         {
