@@ -21,8 +21,7 @@ public class CANbusTests
         int major = 0, minor = 9;
         byte fw = 0, code = 0;
         CAN_Get_DLL_Version(ref major, ref minor);
-        CAN_ReadFWVersion(ref fw);
-        Assert.Equal((2, 2), (CAN_SetCANSpeed(17), CAN_Connect(0)));
+        Assert.Equal((2, 0, 2), (CAN_SetCANSpeed(17), CAN_ReadFWVersion(ref fw), CAN_Connect(0)));
         CAN_GetCANErrorCode(ref code);
         CAN_Disconnect();
         Assert.Equal((1, 0, 1, 2, 1), (major, minor, fw, code, CAN_SetCANSpeed(0)));
