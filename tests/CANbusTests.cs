@@ -24,7 +24,7 @@ public class CANbusTests
         Assert.Equal((2, 0, 2), (CAN_SetCANSpeed(17), CAN_ReadFWVersion(ref fw), CAN_Connect(0)));
         CAN_GetCANErrorCode(ref code);
         CAN_Disconnect();
-        Assert.Equal((1, 0, 1, 2, 1), (major, minor, fw, code, CAN_SetCANSpeed(0)));
+        Assert.Equal((1, 0, 1, 2, 1), (major, minor, fw, code, CAN_SetCANStopTransmit()));
     }
 
     [Fact]
